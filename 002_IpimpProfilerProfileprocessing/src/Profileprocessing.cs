@@ -556,7 +556,7 @@ namespace IpimpProfiler.Profileprocessing
 			
 			app = new Process();
 			ProcessStartInfo startInfo = new ProcessStartInfo();
-			startInfo.FileName = EXEC;
+			startInfo.FileName = PROGRAM_EXEC;
 			startInfo.WorkingDirectory = WORKDIR;
 			startInfo.Arguments = ARGS;
 			startInfo.UseShellExecute = true;

@@ -26,7 +26,7 @@ namespace IpimpProfilerInstall
         public string IPIMPPROFILER_FOLDER = "NOT_DEFINED";
 
         // Declare the timer.
-        private System.Timers.Timer m_timer = null;
+        private System.Windows.Forms.Timer m_timer = null;
 
         enum CompareFileVersion : int {
             Newer = 1,
@@ -194,22 +194,23 @@ namespace IpimpProfilerInstall
             }
 
             // The install or uninstall flag is acted on from a 10 ms timer so the constructor can
-            // finish and the form can be created first. The timer runs on a thread-pool thread,
-            // not the UI thread, and the handler below touches form controls from there.
-            m_timer = new System.Timers.Timer(10);
+            // finish and the form can be created first. The timer ticks on the UI thread once the
+            // window runs, so the handler below may touch form controls.
+            m_timer = new System.Windows.Forms.Timer();
+            m_timer.Interval = 10;
             m_timer.Enabled = true;
-            m_timer.Elapsed += new System.Timers.ElapsedEventHandler(this.autoinstallation);
+            m_timer.Tick += new System.EventHandler(this.autoinstallation);
             
         }
 
-        public void autoinstallation(Object sender, System.Timers.ElapsedEventArgs e)
+        public void autoinstallation(Object sender, EventArgs e)
         {
 
             if (m_timer != null)
             {
                 // Removing the handler stops later ticks from starting a second install or
                 // uninstall. The timer itself stays enabled with no handler attached.
-                m_timer.Elapsed -= new System.Timers.ElapsedEventHandler(this.autoinstallation);
+                m_timer.Tick -= new System.EventHandler(this.autoinstallation);
             }
 
             if (INSTALL)
@@ -443,7 +444,7 @@ namespace IpimpProfilerInstall
                                 "ProfilerClient.js", true, false, false);
                             
                             // copy the Profiler folder in iPhone
-                            DirectoryCopy(INSTALL_FOLDER + "\\ipiMP\\Aspx\\iPhone\\Profiler",
+                            DirectoryCopy(INSTALL_FOLDER + "\\iPiMP\\Aspx\\iPhone\\Profiler",
                                 IPIMP_FOLDER + "\\Aspx\\iPhone\\Profiler",
                                 "*", true, false, true);
 
@@ -716,7 +717,7 @@ namespace IpimpProfilerInstall
 
                     // Recursively copy subfolders
                     DirectoryCopy(subdirectoryfullname,
-                        destination + "\\" + subfolder, filepattern, overwrite, verbose, recursive);
+                        destination + "\\" + subfolder.Name, filepattern, overwrite, verbose, recursive);
                 }
             }
         }
