@@ -13,7 +13,7 @@ public class InstallTests
 
     static string Xdotool(string args)
     {
-        var p = Process.Start(new ProcessStartInfo("xdotool", args) { UseShellExecute = false, RedirectStandardOutput = true });
+        var p = Process.Start(new ProcessStartInfo("timeout", "30 xdotool " + args) { UseShellExecute = false, RedirectStandardOutput = true });
         string output = p.StandardOutput.ReadToEnd();
         p.WaitForExit();
         return output.Trim();
