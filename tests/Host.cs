@@ -61,7 +61,13 @@ public sealed class Host : IDisposable
         }
     }
 
-    public string Read(string path) { return File.Exists(path) ? File.ReadAllText(path) : ""; }
+    // Reads without keeping the programs from writing the file meanwhile (they share it for reading only).
+    public string Read(string path)
+    {
+        if (!File.Exists(path)) return "";
+        using (var reader = new StreamReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete)))
+            return reader.ReadToEnd();
+    }
 
     public string Log { get { return Read(Path.Combine(Data, "IpimpProfiler.log")); } }
 
