@@ -215,11 +215,14 @@ public static class Ui
             }
         };
         timer.Start();
+        // Application.Exit, from a form or from the profiler's thread, leaves a quit message
+        // behind that would end the next message loop at once: it is dropped before and after.
+        Application.DoEvents();
         try { action(); }
         finally
         {
+            Application.DoEvents();
             timer.Dispose();
-            Application.DoEvents(); // drops the quit message that Application.Exit leaves behind
         }
         return texts;
     }
