@@ -126,7 +126,16 @@ public sealed class Host : IDisposable
         return true;
     }
 
-    // Processes started from this host's folders, such as Setup or the profiler started by another.
+    // A native process under the given name (a copy of sleep), as the programs see a running copy.
+    public Process StartNative(string name)
+    {
+        string program = Path.Combine(Root, name);
+        File.Copy("/bin/sleep", program);
+        Process.Start("chmod", "+x \"" + program + "\"").WaitForExit();
+        return Process.Start(program, "30");
+    }
+
+    // The processes whose command line holds the text, such as this host's folder.
     public IEnumerable<int> ProcessesUnder(string text)
     {
         foreach (string dir in Directory.GetDirectories("/proc"))

@@ -66,10 +66,7 @@ public class InstallTests
     {
         using (var host = new Host())
         {
-            string other = Path.Combine(host.Root, "Install");
-            File.Copy("/bin/sleep", other);
-            Process.Start("chmod", "+x \"" + other + "\"").WaitForExit();
-            Process running = Process.Start(other, "30");
+            Process running = host.StartNative("Install");
             Host.Wait(() => Process.GetProcessesByName("Install").Length > 0);
             Process install = StartInstall(host);
             Assert.True(install.WaitForExit(10000));

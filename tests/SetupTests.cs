@@ -126,10 +126,7 @@ public class SetupTests
         using (var host = new Host())
         {
             InstallProfiler(host);
-            string running = host.Root + "/IpimpProfiler";
-            File.Copy("/bin/sleep", running);
-            Process.Start("chmod", "+x " + running).WaitForExit();
-            Process old = Process.Start(running, "30");
+            Process old = host.StartNative("IpimpProfiler");
             var setup = host.Settings();
             Grid(setup)[1, 0].Value = "changed";
             host.WaitLog(() => Assert.Single(Ui.Answering(DialogResult.OK, () => Application.Run(setup), shown => Ui.Click(shown, "buttonExit_Click"))), "Successfully started");
