@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -37,7 +38,7 @@ public class ProfilerTests
             Directory.CreateDirectory(host.Data);
             Assert.True(host.StartProfiler().Join(10000));
             Assert.Contains("No Setting File defined", host.Log);
-            Assert.Contains("Error in activating file watcher - aborting", host.Log);
+            Assert.DoesNotContain("Error in activating file watcher - aborting", host.Log);
         }
         using (var host = new Host())
         {
@@ -71,15 +72,26 @@ public class ProfilerTests
         using (var host = new Host())
         {
             string client = host.Write(host.Root + "/client.js", "var user = '%USERNAME%';");
-            Start(host, Profile("", Section("AUDIOTRANSCODE", "/missing")
+            Start(host, Profile("", Section("AUDIOTRANSCODE", "/missing") + Section("EXITING", "/bin/sleep", "<ARGS>1</ARGS>")
                 + Section("VIDEOTRANSCODE", "/bin/sh", "<ARGS>-c \"echo %INPUTFILE% %OUTPUTFILE% %USERNAME% > encoded.txt\"</ARGS><WORKDIR>" + host.Root
                     + "</WORKDIR><WAITFOREXIT>true</WAITFOREXIT><CLIENT_JAVA_FILE>" + client + "</CLIENT_JAVA_FILE>")));
-            host.Write(host.Data + "/IpimpProfilerEncoding.txt", "encoding");
-            host.WaitLog(() => host.Write(ActionFile(host), Action("VIDEOTRANSCODE")), "Streaming successfully started");
+            string encoding = host.Write(host.Data + "/IpimpProfilerEncoding.txt", "encoding");
+            host.WaitLog(() => host.Write(ActionFile(host), Action("VIDEOTRANSCODE")), "Streaming successfully started", "Filewatchers enabled");
             Assert.Equal("in.ts out.mp4 tester\n", host.Read(host.Root + "/encoded.txt"));
             Assert.Equal("var user = 'tester';", host.Read(host.Data + "/ProfilerClient.js"));
             Assert.Contains("echo in.ts out.mp4 tester", host.Read(host.Data + "/active_profile.ipimp.tmp"));
-            Assert.True(Host.Wait(() => !File.Exists(ActionFile(host)) && !File.Exists(host.Data + "/IpimpProfilerEncoding.txt")));
+            Assert.True(Host.Wait(() => !File.Exists(ActionFile(host)) && !File.Exists(encoding)));
+
+            // The encoder ended by itself, so the next stream starts; when its encoding file can't be
+            // deleted at its end, the watchers still see the stop.
+            host.Write(encoding, "encoding");
+            Process.Start("chattr", "+i \"" + encoding + "\"").WaitForExit();
+            try
+            {
+                host.WaitLog(() => host.Write(ActionFile(host), Action("EXITING")), "Streaming successfully started", "Error in deleting", "Filewatchers enabled");
+                host.WaitLog(() => File.Delete(ActionFile(host)), "Streaming successfully stopped");
+            }
+            finally { Process.Start("chattr", "-i \"" + encoding + "\"").WaitForExit(); }
         }
     }
 
@@ -113,6 +125,11 @@ public class ProfilerTests
             Start(host, Profile("", Section("VIDEOTRANSCODE", "/bin/sleep", "<ARGS>4321</ARGS>")));
             host.WaitLog(() => host.Write(ActionFile(host), Action("VIDEOTRANSCODE")), "Streaming successfully started", "Filewatchers enabled");
             Assert.Single(host.ProcessesUnder("sleep\u00004321"));
+
+            // A command that succeeds meanwhile leaves the stream running: the poll starts no second one.
+            host.WaitLog(() => host.Write(host.Data + "/active_command.ipimp", Profile("", Section("COMMAND", "/bin/true", "<WAITFOREXIT>true</WAITFOREXIT>"))),
+                "Command successfully executed", "sleeptimer BUSY=True");
+            Assert.Single(host.ProcessesUnder("sleep\u00004321"));
             host.WaitLog(() => File.Delete(ActionFile(host)), "Streaming successfully stopped");
             Assert.True(Host.Wait(() => !host.ProcessesUnder("sleep\u00004321").Any(), 5));
         }
@@ -129,6 +146,14 @@ public class ProfilerTests
                 + host.Root + "</WORKDIR><WAITFOREXIT>true</WAITFOREXIT>"))), "Command successfully executed");
             Assert.Equal("tester\n", host.Read(host.Root + "/command.txt"));
             Assert.False(File.Exists(command));
+
+            // A variable valued None fails the command: the earlier command's file is not run again.
+            File.Delete(host.Root + "/command.txt");
+            Thread.Sleep(1500);
+            host.WaitLog(() => host.Write(command, Profile("", Section("COMMAND", "/bin/sh", "<ARGS>-c \"echo %WANIP% > command.txt\"</ARGS><WORKDIR>"
+                + host.Root + "</WORKDIR><WAITFOREXIT>true</WAITFOREXIT>"))), "Command failed");
+            Assert.False(File.Exists(host.Root + "/command.txt"));
+            File.Delete(command + ".error");
 
             Thread.Sleep(1500);
             host.WaitLog(() => host.Write(command, Profile("", Section("COMMAND", "/missing"))), "Command failed");

@@ -49,6 +49,7 @@ namespace IpimpProfiler.Profileprocessing
 		private bool SILENT = false;
 		private bool DEBUG = true;
 		private bool BUSY = false;
+		private object BUSYLOCK = new object();
 
 		private enum CompareFileVersion {
 			Newer = 1,
@@ -109,6 +110,7 @@ namespace IpimpProfiler.Profileprocessing
 			if (! File.Exists(LONGNAME_SETTINGS_FILE)) {
 				MyMessageBox("No Setting File defined. You need to run IpimpprofilerSetup.exe first - aborting IpimpProfiler");
 				Application.Exit();
+				return;
 			}
 
 			textlog("Reading setting file: " + LONGNAME_SETTINGS_FILE);
@@ -250,11 +252,13 @@ namespace IpimpProfiler.Profileprocessing
 		}
 		
 		private void StreamStartActionProcessing() {
-			if (BUSY == true) {
-				textlog("Old Streaming process is running - cannot start new streaming stop it first");
-				return;
+			lock (BUSYLOCK) {
+				if (BUSY == true) {
+					textlog("Old Streaming process is running - cannot start new streaming stop it first");
+					return;
+				}
+				BUSY = true;
 			}
-			BUSY = true;
 			
 			//sleep to ensure writing of action file has been ready
 			disablefilewatchers();
@@ -328,8 +332,10 @@ namespace IpimpProfiler.Profileprocessing
 			disablefilewatchers();
 			textlog("Executing Command");
 			Thread.Sleep(1000);
-			variable_replacement(IPIMP_ACTIVE_COMMAND_FILE, IPIMP_ACTIVE_COMMAND_FILE + ".tmp");
-			if (profile_process(IPIMP_ACTIVE_COMMAND_FILE+".tmp", true, "COMMAND") == false) {
+			Process streamprocess = app; //the command's process must not take the place of the encoder that a stream stop kills
+			bool success = variable_replacement(IPIMP_ACTIVE_COMMAND_FILE, IPIMP_ACTIVE_COMMAND_FILE + ".tmp") && profile_process(IPIMP_ACTIVE_COMMAND_FILE+".tmp", true, "COMMAND");
+			app = streamprocess;
+			if (success == false) {
 				textlog("Command failed - delete manually\n" + IPIMP_ACTIVE_COMMAND_FILE);
 				try {
 					System.IO.File.Move(IPIMP_ACTIVE_COMMAND_FILE, IPIMP_ACTIVE_COMMAND_FILE + ".error");
@@ -352,7 +358,6 @@ namespace IpimpProfiler.Profileprocessing
 				}
 				textlog("Command successfully executed");
 				enablefilewatchers();
-				BUSY = false;
 			}
 		}
 
@@ -591,6 +596,7 @@ namespace IpimpProfiler.Profileprocessing
 				}
 				catch (Exception exc){
 					MyMessageBox("Error in deleting " + IPIMP_ENCODING_FILE + "\nException message is \n" + exc.Message);
+					enablefilewatchers();
 					return;
 				}
 			}
@@ -600,9 +606,11 @@ namespace IpimpProfiler.Profileprocessing
 				try {
 					System.IO.File.Delete(IPIMP_ACTION_FILE);
 					textlog(IPIMP_ACTION_FILE + " deleted");
+					BUSY = false; //the file watchers are disabled, so no stream stop follows this deletion
 				}
 				catch (Exception exc){
 					MyMessageBox("Error in deleting " + IPIMP_ACTION_FILE + "\nException message is \n" + exc.Message);
+					enablefilewatchers();
 					return;
 				}
 			}
