@@ -142,6 +142,12 @@ public class InstallTests
 
             // The Setup it started writes the settings.
             Assert.True(Host.Wait(() => File.Exists(host.Data + "/IpimpProfilerSettings.xml"), 30), host.InstallerLog + host.Log);
+
+            // A newer release installed over this one keeps the originals in the backup.
+            host.Write(host.Release + "/iPiMP/Aspx/iPhone/Scripts/functions.js", "newer release");
+            Ui.Answering(DialogResult.Yes, () => Ui.Click(form, "buttoninstall_Click"));
+            Assert.Equal("newer release", host.Read(host.Ipimp + "/Aspx/iPhone/Scripts/functions.js"));
+            Assert.Contains("Stand-in for the web remote's own functions.js", host.Read(host.Backup + "/Aspx/iPhone/Scripts/functions.js"));
         }
     }
 

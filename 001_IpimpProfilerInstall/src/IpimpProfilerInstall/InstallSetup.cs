@@ -369,13 +369,15 @@ namespace IpimpProfilerInstall
                             //stop Profiler in case it is running
                             stopIpimpprofiler();
 
-                            // Backup files that differ from the release
+                            // Backup files that differ from the release. Over an earlier profiler
+                            // install the backup already holds the originals and is kept.
+                            bool overwritebackup = !Directory.Exists(IPIMP_FOLDER + "\\Utilities\\IpimpProfiler");
 
                             if (!equalfilesize(INSTALL_FOLDER + "\\iPiMP\\Aspx\\bin\\uWiMPMPWebServices.dll",
                                 IPIMP_FOLDER + "\\Aspx\\bin\\uWiMPMPWebServices.dll"))
                             {
                                 DirectoryCopy(IPIMP_FOLDER + "\\Aspx\\bin",
-                                IPIMPPROFILER_BACKUP_FOLDER + "\\Aspx\\bin", "uWiMPMPWebServices.dll", true, false, false);
+                                IPIMPPROFILER_BACKUP_FOLDER + "\\Aspx\\bin", "uWiMPMPWebServices.dll", overwritebackup, false, false);
                             }
 
 
@@ -383,21 +385,21 @@ namespace IpimpProfilerInstall
                                 IPIMP_FOLDER + "\\Aspx\\bin\\uWiMPweb.dll"))
                             {
                                 DirectoryCopy(IPIMP_FOLDER + "\\Aspx\\bin",
-                                IPIMPPROFILER_BACKUP_FOLDER + "\\Aspx\\bin", "uWiMPweb.dll", true, false, false);
+                                IPIMPPROFILER_BACKUP_FOLDER + "\\Aspx\\bin", "uWiMPweb.dll", overwritebackup, false, false);
                             }
 
                             if (!equalfilesize(INSTALL_FOLDER + "\\iPiMP\\Aspx\\iPhone\\Scripts\\functions.js",
                                 IPIMP_FOLDER + "\\Aspx\\iPhone\\Scripts\\functions.js"))
                             {
                                 DirectoryCopy(IPIMP_FOLDER + "\\Aspx\\iPhone\\Scripts",
-                                IPIMPPROFILER_BACKUP_FOLDER + "\\Aspx\\iPhone\\Scripts", "functions.js", true, false, false);
+                                IPIMPPROFILER_BACKUP_FOLDER + "\\Aspx\\iPhone\\Scripts", "functions.js", overwritebackup, false, false);
                             }
 
                             if (!equalfilesize(INSTALL_FOLDER + "\\iPiMP\\Aspx\\iPhone\\Default.aspx",
                                 IPIMP_FOLDER + "\\Aspx\\iPhone\\Default.aspx"))
                             {
                                 DirectoryCopy(IPIMP_FOLDER + "\\Aspx\\iPhone",
-                                IPIMPPROFILER_BACKUP_FOLDER + "\\Aspx\\iPhone", "Default.aspx", true, false, false);
+                                IPIMPPROFILER_BACKUP_FOLDER + "\\Aspx\\iPhone", "Default.aspx", overwritebackup, false, false);
                             }
 
                             //recursively backup subfolders and files from profiler if exists
