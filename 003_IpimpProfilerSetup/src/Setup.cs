@@ -54,9 +54,10 @@ namespace IpimpProfilerSetup
             {
                 textlog("Ipimp Installation Folder has not been found \nFolder was expected at \n" + IPIMP_FOLDER + "\nAborting setup");
                 MessageBox.Show("Ipimp Installation Folder has not been found \nFolder was expected at \n" + IPIMP_FOLDER + "\nAborting setup", "Error");
-                // Application.Exit does not stop this constructor, so the setup steps below still
-                // run after the message.
+                // Application.Exit does not stop this constructor, so it returns here and the setup
+                // steps below do not run.
                 System.Windows.Forms.Application.Exit();
+                return;
             }
 
             IPIMP_PROFILER_DIR = System.Environment.GetEnvironmentVariable("ALLUSERSPROFILE") + "\\IpimpProfiler";
@@ -216,7 +217,13 @@ namespace IpimpProfilerSetup
                 else
                 {
                     textlog("<RED>Tv Service timeout error: Could not stop Tv service within time limit"  );
+                    try
+                    {
+                        p.Kill();
+                    }
+                    catch { }
                 }
+                p.Dispose();
                 string ipaddress = "192.168.1.2";
                 // Int16 holds at most 32767, so a start of 8080 plus at most 999 steps cannot
                 // overflow.
