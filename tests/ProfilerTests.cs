@@ -127,7 +127,7 @@ public class ProfilerTests
             Assert.Single(host.ProcessesUnder("sleep\u00004321"));
 
             // A command that succeeds meanwhile leaves the stream running: the poll starts no second one.
-            host.WaitLog(() => host.Write(host.Data + "/active_command.ipimp", Profile("", Section("COMMAND", "/bin/true", "<WAITFOREXIT>true</WAITFOREXIT>"))),
+            host.WaitLog(() => host.Write(host.Data + "/active_command.ipimp", Profile("", Section("COMMAND", "/bin/true"))),
                 "Command successfully executed", "sleeptimer BUSY=True");
             Assert.Single(host.ProcessesUnder("sleep\u00004321"));
             host.WaitLog(() => File.Delete(ActionFile(host)), "Streaming successfully stopped");

@@ -586,6 +586,9 @@ namespace IpimpProfiler.Profileprocessing
 		
 		
 		private void processexit(object sender, System.EventArgs e){
+			if (sender != app) {
+				return; //a command's process that ends after its command leaves the stream alone
+			}
 			disablefilewatchers();
 			
 			//Delete Encoding File of succesful completed IPIMP operation
