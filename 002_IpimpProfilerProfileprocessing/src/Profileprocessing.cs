@@ -199,9 +199,7 @@ namespace IpimpProfiler.Profileprocessing
 			}
 			
 			try {
-				FileInfo MyFile = null;
-				
-				MyFile = new FileInfo(IPIMP_ACTIVE_COMMAND_FILE);
+				FileInfo MyFile = new FileInfo(IPIMP_ACTIVE_COMMAND_FILE);
 				CommandCreated.Path = MyFile.DirectoryName;
 				CommandCreated.Created += new FileSystemEventHandler(this.CommandFileCreated);
 				CommandCreated.Filter = MyFile.Name;
@@ -366,7 +364,6 @@ namespace IpimpProfiler.Profileprocessing
 			textlog("New Profile");
 			Thread.Sleep(1000);
 			if (profile_process(IPIMP_ACTIVE_PROFILE, false, "VIDEOTRANSCODE")) {
-				int iCount = 0;
 				//Write USEPROFILER IpimpProfiler file
 				try {
 					if (USEPROFILER) {
@@ -374,7 +371,7 @@ namespace IpimpProfiler.Profileprocessing
 							COUNTDOWN = "30";
 						}
 						try {
-							iCount = Convert.ToInt32(COUNTDOWN);
+							Convert.ToInt32(COUNTDOWN);
 						}
 						catch {
 							COUNTDOWN = "29";
@@ -695,9 +692,8 @@ namespace IpimpProfiler.Profileprocessing
 					return (int)CompareFileVersion.Version1Error;
 				}
 				for (int i1 = 0; i1 < v1.Length; i1++) {
-					int v = 0;
 					try {
-						v = Convert.ToInt32(v1[i1]);
+						Convert.ToInt32(v1[i1]);
 					}
 					catch {
 						return (int)CompareFileVersion.Version1String;
@@ -708,9 +704,8 @@ namespace IpimpProfiler.Profileprocessing
 					return (int)CompareFileVersion.Version2Error;
 				}
 				for (int i2 = 0; i2 < v2.Length; i2++) {
-					int v = 0;
 					try {
-						v = Convert.ToInt32(v2[i2]);
+						Convert.ToInt32(v2[i2]);
 					}
 					catch {
 						return (int)CompareFileVersion.Version2String;
