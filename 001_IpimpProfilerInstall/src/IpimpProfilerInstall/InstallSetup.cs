@@ -700,9 +700,7 @@ namespace IpimpProfilerInstall
             {
                 // Hidden and system subfolders are skipped. Each other subfolder is copied under
                 // the destination by name, with the same pattern and flags.
-                DirectoryInfo di2 = new DirectoryInfo(source);
-
-                DirectoryInfo[] subfolderlist = di2.GetDirectories();
+                DirectoryInfo[] subfolderlist = di.GetDirectories();
                 foreach (DirectoryInfo subfolder in subfolderlist)
                 {
                     string subdirectoryfullname = subfolder.FullName;
@@ -768,17 +766,15 @@ namespace IpimpProfilerInstall
             {
                 FileStream fs1 = new FileStream("Installer.log", FileMode.Append);
                 textout = DateTime.Now.ToString("hh:mm:ss.ffff") + ": " + textout;
-                byte[] newline1 = Encoding.ASCII.GetBytes(textout);
-                fs1.Write(newline1, 0, newline1.Length);
-                fs1.WriteByte((byte)13);
-                fs1.WriteByte((byte)10);
+                byte[] textbytes = Encoding.ASCII.GetBytes(textout);
+                fs1.Write(textbytes, 0, textbytes.Length);
+                fs1.WriteByte(13);
+                fs1.WriteByte(10);
                 fs1.Close();
             }
             catch { }
 
             //debug to UI
-            textout = "";
-
             if (listBox1 != null)
             {
                 char[] splitter = { '\n' };
@@ -793,23 +789,18 @@ namespace IpimpProfilerInstall
                     // remaining 40.
                     while (textout.Length > 70)
                     {
+                        int cutoffpos = 69;   //cut textout down to size at closest space
+                        for (int cp = 69; cp >= 4; cp--)
                         {
-                            int cutoffpos = 69;   //cut textout down to size at closest space
-                            for (int cp = 69; cp >= 4; cp--)
+                            if (textout[cp] == ' ')
                             {
-                                if (textout[cp] == ' ')
-                                {
-                                    cutoffpos = cp;
-                                    break;
-                                }
-                            } //for
-                            //textout.cutoffpos is the break
-                            string temp = textout.Substring(0, cutoffpos);
-
-                            listBox1.Items.Add(temp);
-                            textout = "+  " + textout.Substring(cutoffpos, textout.Length - cutoffpos);
-
-                        }
+                                cutoffpos = cp;
+                                break;
+                            }
+                        } //for
+                        //textout.cutoffpos is the break
+                        listBox1.Items.Add(textout.Substring(0, cutoffpos));
+                        textout = "+  " + textout.Substring(cutoffpos, textout.Length - cutoffpos);
                     }
 
                     listBox1.Items.Add(textout);
