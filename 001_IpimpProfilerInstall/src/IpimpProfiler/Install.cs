@@ -26,17 +26,17 @@ namespace IpimpProfiler
 				return;
 			}
 			
-			bool installInstall = false;
-			bool installUninstall = false;
+			bool installflag = false;
+			bool uninstallflag = false;
             // Only a single argument is read, case-insensitively; any other count or word leaves
             // both flags false.
             if (args.Length == 1 && args[0].ToLower() == "install")
             {
-            	installInstall = true;
+            	installflag = true;
             }
             else if (args.Length == 1 && args[0].ToLower() == "uninstall")
             {
-            	installUninstall = true;
+            	uninstallflag = true;
             }
             InstallPaths pathInstall = new InstallPaths();
             
@@ -57,7 +57,7 @@ namespace IpimpProfiler
             Application.SetCompatibleTextRenderingDefault(false);
             Application.Run(new License(licenseFile));
             // This starts only after the licence window closes.
-            Application.Run(new InstallSetup(installInstall, installUninstall));
+            Application.Run(new InstallSetup(installflag, uninstallflag));
 		}
 	}
 }
