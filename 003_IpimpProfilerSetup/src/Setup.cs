@@ -227,7 +227,7 @@ namespace IpimpProfilerSetup
                 string ipaddress = "192.168.1.2";
                 // Int16 holds at most 32767, so a start of 8080 plus at most 999 steps cannot
                 // overflow.
-                Int16 portport = 5554;
+                Int16 port = 5554;
                 Int16 audioport = 1234;
                 Int16 videoport = 1235;
                 Int16 httpport = 8080;
@@ -251,11 +251,11 @@ namespace IpimpProfilerSetup
                         // counts as taken when it is part of a longer number such as "51234".
                         for (int i=1; i<1000; i++ )
                         {
-                            if (!netstat.Contains(portport.ToString()))
+                            if (!netstat.Contains(port.ToString()))
                             {
                                 break;
                             }
-                            portport++;
+                            port++;
                         }
                         for (int i = 1; i < 1000; i++)
                         {
@@ -292,7 +292,7 @@ namespace IpimpProfilerSetup
                 xmlnode.InnerText = ipaddress ;
                 xmlglobalvariables.AppendChild(xmlnode);
                 xmlnode = doc.CreateElement("PORT");
-                xmlnode.InnerText = portport.ToString() ;
+                xmlnode.InnerText = port.ToString() ;
                 xmlglobalvariables.AppendChild(xmlnode);
                 xmlnode = doc.CreateElement("AUDIOPORT");
                 xmlnode.InnerText = audioport.ToString();
@@ -364,10 +364,9 @@ namespace IpimpProfilerSetup
                         textlog("topnode=" + nod.Name);
                         if (nod.Name == "GLOBAL_VARIABLES")
                         {
-                            GlobalVariables gv = new GlobalVariables();
                             foreach (XmlNode nod2 in nod.ChildNodes)
                             {
-                                gv = new GlobalVariables();
+                                GlobalVariables gv = new GlobalVariables();
                                 gv.Variable = nod2.Name;
                                 gv.Value = nod2.InnerText;
                                 // GlobalVariableList is only ever appended to, so each Reload adds
@@ -547,8 +546,8 @@ namespace IpimpProfilerSetup
                 text = System.DateTime.Now.ToString("hh:mm:ss.ffff") + " IpimpProfilerSetup: " + text;
                 Byte[] b = System.Text.Encoding.ASCII.GetBytes(text);
                 dataFile.Write(b, 0, b.Length);
-                dataFile.WriteByte((Byte)13);
-                dataFile.WriteByte((Byte)10);
+                dataFile.WriteByte(13);
+                dataFile.WriteByte(10);
                 dataFile.Close();
             }
             catch (Exception exp)
