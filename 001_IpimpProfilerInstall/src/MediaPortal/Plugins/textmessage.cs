@@ -1,5 +1,3 @@
-using MediaPortal.Plugins;
-
 namespace MediaPortal.Plugins
 {
 	/// <summary>
